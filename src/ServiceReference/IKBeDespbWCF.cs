@@ -19,6 +19,7 @@ namespace KBeDespbBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKBeDespbWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKBeDespbWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownType(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKBeDespbWCF/AS_GetParams", ReplyAction="http://kactus/IKBeDespbWCF/AS_GetParamsResponse")]
