@@ -71,8 +71,12 @@ namespace KBeDespbBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel without closing the previous one. Every call after this goes to
-            // the new endpoint.
+            // Aborts the previous channel, which may be faulted, and replaces it. Every call after
+            // this goes to the new endpoint.
+            if (com != null)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKBeDespbWCF>(valueA, valueB).Channel;
         }
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -103,13 +107,10 @@ namespace KBeDespbBD
                     STResult = DBNull.Value;
                 return STResult;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException TimeoutEx)
             {
-                InicializaServer();
-                STResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (STResult == null)
-                    STResult = DBNull.Value;
-                return STResult;
+                // Not retried: the server may already have applied the delta.
+                throw new COMException(TimeoutEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -554,15 +555,10 @@ namespace KBeDespbBD
                 pDataOUT = result;
                 return querytodev;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException TimeOutex)
             {
-                InicializaServer();
-                object[] parame = (object[])pDataIN;
-                object[] result;
-
-                int querytodev = com.EjecutarSQL(parame, out result, out pStError);
-                pDataOUT = result;
-                return querytodev;
+                // Not retried: the server may already have executed the statement.
+                throw new COMException(TimeOutex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -644,8 +640,7 @@ namespace KBeDespbBD
         {
         }
         /// <summary>
-        /// Only the current channel is released. Channels replaced by Set_Appserver are not tracked
-        /// here.
+        /// Releases the current channel. Set_Appserver aborts the channels it replaces.
         /// </summary>
         public void Dispose()
         {

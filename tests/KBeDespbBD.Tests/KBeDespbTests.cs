@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace KBeDespbBD.Tests
@@ -106,6 +107,28 @@ namespace KBeDespbBD.Tests
                 propio.Iniciar();
                 COMException ex = Assert.Throws<COMException>(() => kbe.Generic(new object[] { "g" }, out salida));
                 Assert.Contains("El tiempo de inactividad", ex.Message);
+            }
+        }
+
+        [Fact]
+        public void TiempoAgotadoSinRepetirEscrituras()
+        {
+            using (ServidorPrueba propio = new ServidorPrueba())
+            {
+                KBeDespb actualizar = Conectar(propio.Puerto);
+                KBeDespb sql = Conectar(propio.Puerto);
+                propio.Pausar();
+                // Both calls wait out the binding's one-minute send timeout, side by side.
+                Task<COMException> actualizacion = Task.Run(() =>
+                {
+                    int errores;
+                    object owner = null;
+                    return Assert.Throws<COMException>(() => actualizar.AS_ApplyUpdates("clientes", new object[] { "a" }, 0, out errores, ref owner));
+                });
+                object salida;
+                string error;
+                Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "insert" }, out salida, out error)).Message);
+                Assert.Contains("El tiempo de inactividad", actualizacion.Result.Message);
             }
         }
 

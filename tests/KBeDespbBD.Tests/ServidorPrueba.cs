@@ -55,6 +55,14 @@ namespace KBeDespbBD.Tests
             proceso.WaitForExit();
         }
 
+        /// <summary>
+        /// Stops the process without ending it, so calls that reach it get no answer.
+        /// </summary>
+        public void Pausar()
+        {
+            Process.Start("kill", "-STOP " + proceso.Id).WaitForExit();
+        }
+
         public void Dispose()
         {
             Detener();
