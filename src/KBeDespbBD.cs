@@ -393,10 +393,10 @@ namespace KBeDespbBD
             {
                 throw new COMException(EX.GetType().FullName + Message );
             }
-            catch (System.TimeoutException TimeOutex)
+            catch (System.TimeoutException TimeoutEx)
             {
 
-                throw new COMException(TimeOutex.GetType().FullName +  Message );
+                throw new COMException(TimeoutEx.GetType().FullName +  Message );
             }
             catch (Exception ex)
             {
@@ -417,9 +417,9 @@ namespace KBeDespbBD
             {
                 throw new COMException(EX.GetType().FullName + "  " + Message);
             }
-            catch (System.TimeoutException TimeOutex)
+            catch (System.TimeoutException TimeoutEx)
             {
-                throw new COMException(TimeOutex.GetType().FullName + "  " + Message);
+                throw new COMException(TimeoutEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -441,9 +441,9 @@ namespace KBeDespbBD
             {
                 throw new COMException(EX.GetType().FullName + "  " + Message);
             }
-            catch (System.TimeoutException TimeOutex)
+            catch (System.TimeoutException TimeoutEx)
             {
-                throw new COMException(TimeOutex.GetType().FullName + "  " + Message);
+                throw new COMException(TimeoutEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -469,9 +469,9 @@ namespace KBeDespbBD
             {
                 throw new COMException(EX.GetType().FullName + "  " + Message);
             }
-            catch (System.TimeoutException TimeOutex)
+            catch (System.TimeoutException TimeoutEx)
             {
-                throw new COMException(TimeOutex.GetType().FullName + "  " + Message);
+                throw new COMException(TimeoutEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -495,9 +495,9 @@ namespace KBeDespbBD
             {
                 throw new COMException(EX.GetType().FullName + "  " + Message);
             }
-            catch (System.TimeoutException TimeOutex)
+            catch (System.TimeoutException TimeoutEx)
             {
-                throw new COMException(TimeOutex.GetType().FullName + "  " + Message);
+                throw new COMException(TimeoutEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -519,9 +519,9 @@ namespace KBeDespbBD
             {
                 throw new COMException(EX.GetType().FullName + "  " + Message);
             }
-            catch (System.TimeoutException TimeOutex)
+            catch (System.TimeoutException TimeoutEx)
             {
-                throw new COMException(TimeOutex.GetType().FullName + "  " + Message);
+                throw new COMException(TimeoutEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -555,10 +555,10 @@ namespace KBeDespbBD
                 pDataOUT = result;
                 return querytodev;
             }
-            catch (System.TimeoutException TimeOutex)
+            catch (System.TimeoutException TimeoutEx)
             {
                 // Not retried: the server may already have executed the statement.
-                throw new COMException(TimeOutex.GetType().FullName + "  " + Message);
+                throw new COMException(TimeoutEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -583,9 +583,9 @@ namespace KBeDespbBD
             {
                 throw new COMException(EX.GetType().FullName + "  " + Message);
             }
-            catch (System.TimeoutException TimeOutex)
+            catch (System.TimeoutException TimeoutEx)
             {
-                throw new COMException(TimeOutex.GetType().FullName + "  " + Message);
+                throw new COMException(TimeoutEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
