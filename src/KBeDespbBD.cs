@@ -61,8 +61,8 @@ namespace KBeDespbBD
         /// </summary>
         private void InicializaServer() {
             Set_Appserver(g_valueA, g_valueB);
-            int i = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
-            if (i == 1)
+            int resultado = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
+            if (resultado == 1)
             {
                 throw new COMException(g_Txterror);
             }
@@ -137,7 +137,7 @@ namespace KBeDespbBD
             object[] parame;
             // An array is sent to the service as it is. Any other value is wrapped so the contract
             // always receives object[].
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 parame = (object[])Params;
             }
@@ -484,8 +484,7 @@ namespace KBeDespbBD
             try
             {
                 object[] oInput = (object[])pDataIN;
-                int result = com.GenerarRMT(oInput);
-                return result;
+                return com.GenerarRMT(oInput);
             }
             catch (System.ServiceModel.FaultException EX)
             {
